@@ -281,7 +281,7 @@ namespace CodeMASTER2_Upgrade
             string sUpgradeAppLower = Program.UpgradeAppFullPath.ToLower();
             foreach (System.IO.FileInfo pFile in srcFiles)
             {
-                string sDestFile = sDestDir + pFile.ToString();
+                string sDestFile = sDestDir + pFile.Name;
                 string sDestFileLower = sDestFile.ToLower();
 
                 if (sDestFileLower != sUpgradeAppLower)

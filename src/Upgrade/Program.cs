@@ -1,0 +1,3 @@
+using upgrade;
+
+await new UpgradeManager().Upgrade(args);

@@ -1,0 +1,11 @@
+namespace Daltedor.Report.Structure
+{
+	/// <summary>
+	/// Whether a form is shown.
+	/// </summary>
+	public enum ConcealWise
+	{
+		Display,
+		Conceal
+	}
+}

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
@@ -26,12 +27,20 @@ namespace CodeMASTER2_Upgrade
         private static List<Process> Find(string path)
         {
             string file = FileNameOf(path);
+            string name = Path.GetFileNameWithoutExtension(file).ToLower();
             List<Process> found = new List<Process>();
             foreach (Process process in Process.GetProcesses())
             {
-                if (process.ProcessName.ToLower() == Path.GetFileNameWithoutExtension(file).ToLower() || RunsProgram(process, file))
+                try
                 {
-                    found.Add(process);
+                    if (process.ProcessName.ToLower() == name || RunsProgram(process, file))
+                    {
+                        found.Add(process);
+                    }
+                }
+                catch (InvalidOperationException)
+                {
+                    // the process has ended since the list was taken
                 }
             }
             return found;

@@ -99,11 +99,11 @@ namespace Upgrade
                 }
             catch
                 {
-                if (xmlReader.ReadState != ReadState.Closed)
+                if (xmlReader != null && xmlReader.ReadState != ReadState.Closed)
                     {
                     xmlReader.Close();
                     }
-               read.Close();
+               read?.Close();
                
                return null;
                 
@@ -120,17 +120,33 @@ namespace Upgrade
 
             StreamWriter streamWriter;
 
-
+            // The reader that the constructor opens on an existing file is for restoring only; it is
+            // closed so that this backup can write the file.
+            read?.Close();
 
             DataSet ds = new DataSet();
             int temp = 0;
 
-            // Each page is appended to the same file. The header is written only when the file
-            // does not exist yet, so a file left over from an earlier run gets the new rows
-            // appended after its old content.
+            // Each page is appended to the same file. The header is written with the first page and
+            // replaces a file left over from an earlier run.
             while (true)
                 {
-                ds = GetNextSQLData();
+                try
+                    {
+                    ds = GetNextSQLData();
+                    }
+                catch
+                    {
+                    // A failed page still closes the root of the pages written so far, and the
+                    // error goes on to the caller.
+                    if (temp > 0)
+                        {
+                        streamWriter = new StreamWriter(xmlPath + ".xml", true);
+                        streamWriter.WriteLine("</NewDataSet>");
+                        streamWriter.Close();
+                        }
+                    throw;
+                    }
                 if (ds == null || ds.Tables[0].Rows.Count == 0)
                     {
                     break;
@@ -139,9 +155,9 @@ namespace Upgrade
                 temp++;
 
                 //Create & Write to xml file headers
-                if (!File.Exists(xmlPath + ".xml"))
+                if (temp == 1)
                     {
-                    streamWriter = new System.IO.StreamWriter(xmlPath + ".xml", true);
+                    streamWriter = new System.IO.StreamWriter(xmlPath + ".xml", false);
                     streamWriter.WriteLine("<?xml version=\"1.0\" standalone=\"yes\"?>");
                     streamWriter.WriteLine("<NewDataSet>");
                     streamWriter.Close();
@@ -201,8 +217,8 @@ namespace Upgrade
                 }
             catch
                 {
-                ds = null;
-                return null;
+                // A failed page is not the end of the data: the error goes on to ReadXml.
+                throw;
                 }
             return ds;
             }
@@ -261,12 +277,12 @@ namespace Upgrade
                 }
             catch
                 {
-                if (xmlReader.ReadState != ReadState.Closed)
+                if (xmlReader != null && xmlReader.ReadState != ReadState.Closed)
                     {
                         xmlReader.Close();
                     }
 
-                read.Close();
+                read?.Close();
                     
                 return null;
                 }
@@ -334,11 +350,11 @@ namespace Upgrade
                 }
             catch
                 {
-                if (xmlReader.ReadState != ReadState.Closed)
+                if (xmlReader != null && xmlReader.ReadState != ReadState.Closed)
                     {
                     xmlReader.Close();
                     }
-                read.Close();
+                read?.Close();
                 return null;
                 }
 

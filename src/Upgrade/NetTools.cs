@@ -11,6 +11,7 @@ public class NetTools
     {
         using var client = new HttpClient();
         using var res = await client.GetAsync(url);
+        res.EnsureSuccessStatusCode();
         using MemoryStream stream = new MemoryStream();
         await res.Content.CopyToAsync(stream);
         return stream.ToArray();

@@ -31,7 +31,7 @@ public class UpgradeManager
                 while (i > -1)
                 {
                     Console.SetCursorPosition(0,Console.CursorTop - 1);
-                    LogInfo("Downloading [{0}]", @";:.*\-/|"[i++ % 9]);
+                    LogInfo("Downloading [{0}]", @";:.*\-/|"[i++ % 8]);
                     Thread.Sleep(50);
                 }
                 Console.SetCursorPosition(0,Console.CursorTop + 1);
@@ -50,7 +50,7 @@ public class UpgradeManager
                 while (j > -1)
                 {
                     Console.SetCursorPosition(0,Console.CursorTop - 1);
-                    LogInfo("Writing to disk [{0}]", @";:.*\-/|"[j++ % 9]);
+                    LogInfo("Writing to disk [{0}]", @";:.*\-/|"[j++ % 8]);
                     Thread.Sleep(50);
                 }
                 Console.SetCursorPosition(0,Console.CursorTop + 1);
@@ -126,6 +126,7 @@ public class UpgradeManager
             Console.ForegroundColor = ConsoleColor.DarkYellow;
             LogError("Error : "+ex);
             Console.ForegroundColor = ConsoleColor.White;
+            throw; // a partly copied install stops the upgrade before the migrations
         }
     }
 
@@ -151,6 +152,8 @@ public class UpgradeManager
         process.Start();
         process.StandardInput.Flush();
         process.StandardInput.Close();
+        // Standard error is read at the same time, so a child that fills it does not block.
+        var errors = process.StandardError.ReadToEndAsync();
         while (!process.StandardOutput.EndOfStream)
         {
             Console.ForegroundColor = ConsoleColor.DarkGreen;
@@ -159,10 +162,11 @@ public class UpgradeManager
             Console.ForegroundColor = ConsoleColor.White;
         }
 
-        while (!process.StandardError.EndOfStream)
+        var errorLines = new StringReader(errors.Result);
+        while (errorLines.Peek() > -1)
         {
             Console.ForegroundColor = ConsoleColor.DarkYellow;
-            var line = process.StandardError.ReadLine();
+            var line = errorLines.ReadLine();
             LogInfo("{0}", line);
             Console.ForegroundColor = ConsoleColor.White;
         }

@@ -28,7 +28,7 @@ namespace Upgrade
             var Urls = new Dictionary<string, string>();
             foreach (Match match in matches)
             {
-                Urls.Add(match.Groups[2].Value, match.Groups[2].Value);
+                Urls.Add(match.Groups[2].Value, match.Groups[1].Value);
             }
             return Urls;
         }
@@ -38,7 +38,7 @@ namespace Upgrade
             HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Head, FileUrl);
             HttpResponseMessage response = Client.SendAsync(request).Result.EnsureSuccessStatusCode();
             var result = response.Content;
-            return new KeyValuePair<DateTime, long>(DateTime.Now, result.Headers.ContentLength.GetValueOrDefault());
+            return new KeyValuePair<DateTime, long>(result.Headers.LastModified.GetValueOrDefault().LocalDateTime, result.Headers.ContentLength.GetValueOrDefault());
         }
         public static async Task Download(string FileUrl)
         {
@@ -61,11 +61,13 @@ namespace Upgrade
             catch (HttpRequestException e)
             {
                 Console.WriteLine("HTTP Request Error: " + e.Message);
+                throw;
             }
 
             catch (Exception ex)
             {
                 Console.WriteLine("Error: " + ex.Message);
+                throw;
             }
         }
     }

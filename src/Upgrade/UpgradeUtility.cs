@@ -65,15 +65,17 @@ namespace Upgrade
         bu = new BackUpUtility(table, 1000, xmlPath, dataConn);
       }
       catch
-      { }
+      {
+        // A backup file that cannot be read is reported to the caller, with the connection closed.
+        dataConn.Close();
+        throw;
+      }
 
     }//  UpgradeUtility
 
     private void UpdateDataForMenu()
             {
-                    // This is an ordinal string comparison, not a numeric version comparison. It
-                    // only works if both ids have the same format and digit widths.
-                    if (currentVersionId.CompareTo("v4.7.1.70831") < 0)
+                    if (CompareVersionId(currentVersionId, "v4.7.1.70831") < 0)
                     {
                         string _query = "insert into [menu] ([pkId], [name], [ordering], [bigClassId], [modeId], [gradeId], "+
                             "[gate], [displayRoot], [userIntercept], [interceptNums]) " +
@@ -121,7 +123,7 @@ namespace Upgrade
           {
               UpdateDataForMenu();
           }
-          if (currentVersionId.CompareTo(upgradeVersionId) < 0)
+          if (CompareVersionId(currentVersionId, upgradeVersionId) < 0)
                 {
                   UpgradeTable(currentVersionId);
                 }
@@ -141,12 +143,10 @@ namespace Upgrade
               ReadData();
           }
       }
-      catch
-      { }
       finally
       {
         bu = null;
-        // This runs even when an error is swallowed, so identity insert is switched off and the
+        // This runs even when an error is thrown, so identity insert is switched off and the
         // connection closed. The shared connection ends up closed after every call.
         SetIdentityInsertOff();
       }
@@ -290,7 +290,7 @@ namespace Upgrade
         // When an upgrade is pending, the newest systemTable entry for this table newer than the
         // current version supplies an alternative XML file. Otherwise the plain table backup under
         // tablePath is used.
-        if (currentVersionId.CompareTo(upgradeVersionId) < 0)
+        if (CompareVersionId(currentVersionId, upgradeVersionId) < 0)
         {
           DataView dv = systemTableData.Tables[0].DefaultView;
           dv.RowFilter = "版本号 > '" + currentVersionId + "' and 表名 = '" + tableName + "'";
@@ -369,13 +369,13 @@ namespace Upgrade
         // sometimes if this version is inside the currentVersionID < upgradeVersionId 
         // and not be updated to the larger version.
         string _versionId = upgradeVersionId;
-        // The newer of the passed-in version and the newest entry in Version.xml wins, again by
-        // ordinal comparison. Only the first row of the current unitinfo batch is changed.
-        if (VersionId.CompareTo(_versionId) > 0)
+        // The newer of the passed-in version and the newest entry in Version.xml wins, again
+        // compared by CompareVersionId. Only the first row of the current unitinfo batch is changed.
+        if (CompareVersionId(VersionId, _versionId) > 0)
         {
             _versionId = VersionId;
         }
-      if (currentVersionId.ToLower().CompareTo(_versionId.ToLower()) < 0)
+      if (CompareVersionId(currentVersionId.ToLower(), _versionId.ToLower()) < 0)
       {
           // may need to check updated version id with the listed version in 
           // VersionInfo xml file. otherwise, the url will redirect to error page.
@@ -422,6 +422,20 @@ namespace Upgrade
           upgradeVersionId = dv[0][1].ToString().ToLower();
       }
     }//  MakeUpgradeData
+
+    /// <summary>
+    /// Compares two version ids such as v4.7.1.70831 part by part as numbers, so v4.10 is newer
+    /// than v4.9. Ids that are not of that form are compared as strings.
+    /// </summary>
+    private static int CompareVersionId(string a, string b)
+    {
+      Version x, y;
+      if (Version.TryParse(a.TrimStart('v', 'V'), out x) && Version.TryParse(b.TrimStart('v', 'V'), out y))
+      {
+        return x.CompareTo(y);
+      }
+      return a.CompareTo(b);
+    }
     #endregion other methods
 
     #region properity

@@ -50,6 +50,15 @@ namespace Framework.Tests
             Assert.Null(backup.GetNextXMLData());
         }
 
+        [Fact]
+        public void GetNextXMLDataOfAMissingBackupFileIsNull()
+        {
+            var backup = new BackUpUtility("items", 2, Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()), null);
+
+            Assert.Null(backup.GetNextXMLData());
+            Assert.Null(backup.GetNextXMLData());
+        }
+
         private static string[] Ids(DataSet data)
         {
             DataRowCollection rows = data.Tables["items"].Rows;

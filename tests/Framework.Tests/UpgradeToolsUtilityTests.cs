@@ -21,6 +21,8 @@ namespace Framework.Tests
             this.server = server;
             File.WriteAllText(Path.Combine(server.Root, "ePay", "release-1.zip"), "0123456789");
             File.WriteAllText(Path.Combine(server.Root, "ePay", "notes.txt"), "notes");
+            File.WriteAllText(Path.Combine(server.Root, "ePay", "my release.zip"), "spaced");
+            File.SetLastWriteTimeUtc(Path.Combine(server.Root, "ePay", "release-1.zip"), new DateTime(2020, 5, 6, 7, 8, 9, DateTimeKind.Utc));
         }
 
         [Fact]
@@ -30,12 +32,16 @@ namespace Framework.Tests
 
             Assert.Contains("release-1.zip", files.Keys);
             Assert.Contains("notes.txt", files.Keys);
+            Assert.Equal("my%20release.zip", files["my release.zip"]);
         }
 
         [Fact]
-        public void GetFileInfoGivesTheLengthOfTheFile()
+        public void GetFileInfoGivesTheDateAndLengthOfTheFile()
         {
-            Assert.Equal(10, UpgradeToolsUtility.GetFileInfo("ePay/release-1.zip").Value);
+            var info = UpgradeToolsUtility.GetFileInfo("ePay/release-1.zip");
+
+            Assert.Equal(new DateTime(2020, 5, 6, 7, 8, 9, DateTimeKind.Utc), info.Key.ToUniversalTime());
+            Assert.Equal(10, info.Value);
         }
 
         [Fact]
@@ -57,11 +63,11 @@ namespace Framework.Tests
         }
 
         [Fact]
-        public async Task DownloadOfAMissingFileWritesNothing()
+        public async Task DownloadOfAMissingFileFailsAndWritesNothing()
         {
             string name = "upgrade-missing-" + Guid.NewGuid().ToString("N") + ".zip";
 
-            await UpgradeToolsUtility.Download("ePay/" + name);
+            await Assert.ThrowsAnyAsync<Exception>(() => UpgradeToolsUtility.Download("ePay/" + name));
 
             Assert.False(File.Exists(Path.GetFullPath("/" + name)));
         }

@@ -40,6 +40,19 @@ namespace UpgradeConsole.Tests
         }
 
         [Fact]
+        public void CopyFilesStopsWhenAFileCannotBeCopied()
+        {
+            string root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            string source = Path.Combine(root, "extracted"), dest = Path.Combine(root, "80") + "/";
+            Directory.CreateDirectory(source);
+            Directory.CreateDirectory(dest + "app.dll");
+            File.WriteAllText(Path.Combine(source, "app.dll"), "new");
+
+            Assert.Throws<UnauthorizedAccessException>(() => new UpgradeManager().CopyFiles(source, "*.dll", Path.Combine(root, "backup") + "/", dest));
+            Directory.Delete(root, true);
+        }
+
+        [Fact]
         public async Task UpgradeStopsOnThisOsWithItsOwnMessage()
         {
             var error = await Assert.ThrowsAsync<Exception>(() => new UpgradeManager().Upgrade("latest"));

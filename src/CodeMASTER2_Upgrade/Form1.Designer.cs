@@ -779,7 +779,7 @@ namespace CodeMASTER2_Upgrade
         {
 
             // 履歴末尾の要素の有無を確認
-            if (_CutHistory == null)
+            if (_CutHistory == null || _CutHistory.Length == 0)
             {
                 // まだ１つも履歴がない場合：配列(nProfileID, Summary, Bitting)を新規作成して格納
                 _CutHistory = new string[] { "$$$" };

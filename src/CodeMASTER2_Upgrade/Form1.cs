@@ -445,6 +445,7 @@ namespace CodeMASTER2_Upgrade
                             }
                         }
                     }
+                    zf.Dispose();
                 }
                 catch
                 {
@@ -452,6 +453,9 @@ namespace CodeMASTER2_Upgrade
                     labelUpgradingInProgress.Visible = false;
                     btnDoUpdate.Enabled = true;
                     btnClose.Visible = true;
+                    // An image that cannot be read is no completed upgrade: the main program is
+                    // not relaunched, and the upgrade can be tried again or cancelled.
+                    return;
                 }
             }
 

@@ -410,8 +410,8 @@ namespace CodeMASTER2_Upgrade
                     pt.Y += textOffset.Y;
                 }
                 e.Graphics.DrawString(this.Text, this.Font, br, (float)pt.X, (float)pt.Y);
-                br.Dispose();
             }
+            br.Dispose();
         }
         #endregion Overrides
 
@@ -424,12 +424,17 @@ namespace CodeMASTER2_Upgrade
         {
             ImageAttributes imageAtt = new ImageAttributes();
             Image img = Image;
-            // Only Pressed and Disabled have their own picture here. Over, Pushed and Normal all
-            // draw Image. A null PressedImage or DisabledImage does not fall back to Image.
+            // Pressed, Disabled, Over and Pushed have their own picture; Normal draws Image. A null
+            // OverImage or PushedImage falls back to Image, a null PressedImage or DisabledImage
+            // does not.
             if (bs == ButtonState.Pressed)
                 img = PressedImage;
             else if (bs == ButtonState.Disabled)
                 img = DisabledImage;
+            else if (bs == ButtonState.Over && OverImage != null)
+                img = OverImage;
+            else if (bs == ButtonState.Pushed && PushedImage != null)
+                img = PushedImage;
             if (img != null)
             {
                 Bitmap bm = new Bitmap(img);
@@ -443,6 +448,7 @@ namespace CodeMASTER2_Upgrade
                 // The source rectangle is the client size, so the image is drawn 1:1 and cropped,
                 // not scaled. A 40x40 image on a 32x32 button shows its top-left 32x32.
                 gx.DrawImage(bm, ClientRectangle, 0, 0, ClientRectangle.Width, ClientRectangle.Height, GraphicsUnit.Pixel, imageAtt);
+                bm.Dispose();
 
             }
             else
@@ -450,6 +456,7 @@ namespace CodeMASTER2_Upgrade
                 // With no picture, BackColor covers whatever OnPaintBackground drew.
                 gx.Clear(this.BackColor);
             }
+            imageAtt.Dispose();
         }
 
 

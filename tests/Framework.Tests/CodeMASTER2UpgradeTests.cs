@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
 using System.IO.Compression;
 using System.Windows.Forms;
@@ -69,6 +70,52 @@ namespace Framework.Tests
             Assert.False(File.Exists(Path.Combine(Path.GetDirectoryName(main), "escaped-" + tag + ".txt")));
             Assert.True(ProcessCE.IsRunning(Program.AppMainApp));
             Assert.True(form.IsDisposed);
+        }
+
+        [Fact]
+        public void AnImageZipThatCannotBeReadIsNoCompletedUpgrade()
+        {
+            MakeUpdate();
+            File.WriteAllText(Path.Combine(usb, "Image.zip"), "not a zip");
+            var form = new Form1();
+            form.Show();
+
+            Private.Field<ImageButton>(form, "btnDoUpdate").PerformClick();
+            Private.Call(form, "timerUnzip_Tick", null, EventArgs.Empty);
+
+            Assert.False(form.IsDisposed);
+            Assert.False(Private.Field<Label>(form, "labelUpgradingCompleted").Visible);
+            Assert.True(Private.Field<ImageButton>(form, "btnDoUpdate").Enabled);
+            Assert.False(ProcessCE.IsRunning(Program.AppMainApp));
+            form.Close();
+        }
+
+        [Fact]
+        public void TheButtonDrawsThePictureOfItsState()
+        {
+            var button = new ImageButton { Image = Filled(Color.Red), OverImage = Filled(Color.Blue), PushedImage = Filled(Color.Lime) };
+
+            Assert.Equal(Color.Blue.ToArgb(), Painted(button, ImageButton.ButtonState.Over));
+            Assert.Equal(Color.Lime.ToArgb(), Painted(button, ImageButton.ButtonState.Pushed));
+            Assert.Equal(Color.Red.ToArgb(), Painted(button, ImageButton.ButtonState.Normal));
+            button.OverImage = null;
+            Assert.Equal(Color.Red.ToArgb(), Painted(button, ImageButton.ButtonState.Over));
+        }
+
+        private static Bitmap Filled(Color color)
+        {
+            var bitmap = new Bitmap(32, 32);
+            using (Graphics g = Graphics.FromImage(bitmap)) g.Clear(color);
+            return bitmap;
+        }
+
+        private static int Painted(ImageButton button, ImageButton.ButtonState state)
+        {
+            using (var target = new Bitmap(32, 32))
+            {
+                using (Graphics g = Graphics.FromImage(target)) button.doPaint(g, state);
+                return target.GetPixel(5, 5).ToArgb();
+            }
         }
 
         [Fact]

@@ -47,6 +47,12 @@ namespace Framework.Tests
             Setting.CutHistoryAddNew(3, "C", "1", true);
             Assert.Equal(new[] { "1$A$12345$False", "3$C$1$True" }, Setting.CutHistory);
             Assert.Equal(3, Setting.CutHistoryTheLatestProfileID);
+
+            // Every entry deleted: the next cut is a new entry again.
+            Setting.CutHistoryDeleteOfIndex(1);
+            Setting.CutHistoryDeleteOfIndex(0);
+            Setting.CutHistoryAddNew(4, "D", "12345", false);
+            Assert.Equal(new[] { "4$D$12345$False" }, Setting.CutHistory);
         }
 
         [Fact]

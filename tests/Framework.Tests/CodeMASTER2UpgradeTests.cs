@@ -79,6 +79,7 @@ namespace Framework.Tests
             File.WriteAllText(Path.Combine(usb, "Image.zip"), "not a zip");
             var form = new Form1();
             form.Show();
+            Private.Call(form, "timerKillProcess_Tick", null, EventArgs.Empty);
 
             Private.Field<ImageButton>(form, "btnDoUpdate").PerformClick();
             Private.Call(form, "timerUnzip_Tick", null, EventArgs.Empty);

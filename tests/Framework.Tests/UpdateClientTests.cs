@@ -76,5 +76,23 @@ namespace Framework.Tests
             Assert.Contains("消息: info " + tag, Log("Info"));
             Assert.Contains("消息: error " + tag, Log("Error"));
         }
+
+        [Fact]
+        public void InstallServiceThatFailsReturnsWithoutWaitingForInput()
+        {
+            TextReader input = Console.In;
+            Console.SetIn(new StringReader("x"));
+            try
+            {
+                object service = Activator.CreateInstance(typeof(Tools).Assembly.GetType("SYDENOR.Update.Client.HandleService"));
+                Private.Call(service, "InstallService", Path.Combine(Path.GetTempPath(), "missing-service.exe"));
+
+                Assert.Equal('x', Console.In.Read());
+            }
+            finally
+            {
+                Console.SetIn(input);
+            }
+        }
     }
 }

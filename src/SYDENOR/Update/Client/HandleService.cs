@@ -19,9 +19,10 @@ namespace SYDENOR.Update.Client
         {
             try
             {
-                // Null comes back only when construction throws. Callers treat null as "service
-                // absent".
+                // Null comes back when the service is not installed: its status cannot be read then.
+                // Callers treat null as "service absent".
                 ServiceController sc = new ServiceController(serviceName);
+                ServiceControllerStatus status = sc.Status;
                 return sc;
             }
             catch (Exception)
@@ -54,7 +55,6 @@ namespace SYDENOR.Update.Client
             {
                 Tools.Err("服务安装：" + path, ex);
             }
-            Console.Read();
         }
         /// <summary>
         /// 启动服务
@@ -70,11 +70,14 @@ namespace SYDENOR.Update.Client
                     Console.Write("windows上不存在" + serviceName + "服务！");
                     return;
                 }
-                // Only Paused or Stopped leads to a Start call. Running, StartPending and other
-                // states fall through to the message without waiting.
+                // Only Paused (resumed) or Stopped (started) is acted on. Running, StartPending and
+                // other states fall through to the message without waiting.
                 if (sc.Status == ServiceControllerStatus.Paused || sc.Status == ServiceControllerStatus.Stopped)
                 {
-                    sc.Start();
+                    if (sc.Status == ServiceControllerStatus.Paused)
+                        sc.Continue();
+                    else
+                        sc.Start();
                     // If the service is not Running within 30 seconds, WaitForStatus throws a
                     // timeout exception, which the catch below logs.
                     sc.WaitForStatus(ServiceControllerStatus.Running, new TimeSpan(0, 0, 30));
@@ -103,9 +106,8 @@ namespace SYDENOR.Update.Client
                     Console.Write("windows上不存在" + serviceName + "服务！");
                     return;
                 }
-                // Paused, StopPending and Stopped skip the Stop call and go straight to the
-                // message.
-                if (sc.Status == ServiceControllerStatus.Running || sc.Status == ServiceControllerStatus.PausePending || sc.Status == ServiceControllerStatus.StartPending)
+                // StopPending and Stopped skip the Stop call and go straight to the message.
+                if (sc.Status == ServiceControllerStatus.Running || sc.Status == ServiceControllerStatus.Paused || sc.Status == ServiceControllerStatus.PausePending || sc.Status == ServiceControllerStatus.StartPending)
                 {
                     sc.Stop();
                     // Same 30 second limit. A timeout lands in the catch below.

@@ -48,7 +48,7 @@ namespace SYDENOR.Update.Client
         {
             if (AppInfo.appClient.mode == null || AppInfo.appClient.mode != "debug")
                 return;
-                WriteLogs(msg, "Error");
+                WriteLogs(msg + Environment.NewLine + e.Message + Environment.NewLine + GetStackTrace(e.StackTrace), "Error");
         }
 
         /// <summary>

@@ -219,11 +219,11 @@ namespace AlleNex
 			{
 				// This logo column change runs only on SQL Server; the allowSorts change below
 				// runs on both engines.
-				strSql = "alter table aclass alter logo nvarchar(2000) null";
+				strSql = "alter table aclass alter column logo nvarchar(2000) null";
 				dbHelper.ExecuteNonQuery(CommandType.Text, strSql);
 			}
 
-			strSql = "alter table groups alter allowSorts ntext null";
+			strSql = "alter table groups alter column allowSorts ntext null";
 			dbHelper.ExecuteNonQuery(CommandType.Text, strSql);
 
 			//修改采集数据库表结构

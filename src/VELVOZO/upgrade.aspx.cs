@@ -472,7 +472,7 @@ namespace VELVOZO
 			// 3、更新相关的从表
 			sql = "update velvozo_pages set newsId="+news.ID+" where newsId_nc="+oldNewsId;
 			dbHelper.ExecuteNonQuery(CommandType.Text, sql);
-			sql = "update velvozo_soft set newsId="+news.ID+" where newsId="+oldNewsId;
+			sql = "update velvozo_soft set newsId="+news.ID+", passed="+DBPicker.SqlTrue+" where newsId="+oldNewsId+" and passed=0";
 			dbHelper.ExecuteNonQuery(CommandType.Text, sql);
 			sql = "update velvozo_fixNews set fNewsId="+news.ID+" where fNewsId_nc="+oldNewsId;
 			dbHelper.ExecuteNonQuery(CommandType.Text, sql);

@@ -103,11 +103,11 @@ namespace calsalor
             //添加表wqcms_imgList
             if (!cItemList.Contains("calsalor_imgList"))
             {
-                // Memo holds long text beyond text(255); newsID is a short here but an int in the
-                // SQL Server table.
+                // Memo holds long text beyond text(255); newsID is a 32-bit int as in the SQL
+                // Server table.
                 Sql = "CREATE TABLE [calsalor_imgList](\r\n" +
                     "\t[imgID] COUNTER(1,1) PRIMARY KEY,\r\n" +
-                    "\t[newsID] short,\r\n" +
+                    "\t[newsID] int,\r\n" +
                     "\t[imgPath] text(255),\r\n" +
                     "\t[iTitle] text(255),\r\n" +
                     "\t[iRemark] Memo,\r\n" +

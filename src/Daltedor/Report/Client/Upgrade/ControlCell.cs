@@ -62,21 +62,23 @@ namespace Daltedor.Report.Client.Upgrade {
                 file.Close();
             }
 
-            ctlCell.ResetContent();
-            ctlCell.ImportExcelFile(strFileName);
-            ctlCell.InputFormulaInCell = true;
-            ctlCell.SetSheetLabel(0, "远航报表");
-            ctlCell.ShowSheetLabel(0, 0);
-            if(ctlCell.GetTotalSheets() > 1) {
-                // Removes every sheet after the first, so only sheet 0 remains.
-                ctlCell.DeleteSheet(1, ctlCell.GetTotalSheets() - 1);
-            }
-            ctlCell.DiscardUndo();
-
-            // 删除临时用Excel文件
             try {
-                File.Delete(strFileName);
-            } catch {
+                ctlCell.ResetContent();
+                ctlCell.ImportExcelFile(strFileName);
+                ctlCell.InputFormulaInCell = true;
+                ctlCell.SetSheetLabel(0, "远航报表");
+                ctlCell.ShowSheetLabel(0, 0);
+                if(ctlCell.GetTotalSheets() > 1) {
+                    // Removes every sheet after the first, so only sheet 0 remains.
+                    ctlCell.DeleteSheet(1, ctlCell.GetTotalSheets() - 1);
+                }
+                ctlCell.DiscardUndo();
+            } finally {
+                // 删除临时用Excel文件
+                try {
+                    File.Delete(strFileName);
+                } catch {
+                }
             }
         }
 

@@ -1,4 +1,5 @@
 using System.Data;
+using System.Data.SqlClient;
 using System.IO;
 using Upgrade;
 using Xunit;
@@ -57,6 +58,15 @@ namespace Framework.Tests
 
             Assert.Null(backup.GetNextXMLData());
             Assert.Null(backup.GetNextXMLData());
+        }
+
+        [Fact]
+        public void ReadXmlReportsADatabaseErrorInsteadOfEndingTheBackup()
+        {
+            var connection = new SqlConnection("Data Source=127.0.0.1,1;Initial Catalog=shop;Integrated Security=false;User ID=sa;Password=none;Connect Timeout=2");
+            var backup = new BackUpUtility("items", 2, Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()), connection);
+
+            Assert.ThrowsAny<SqlException>(() => backup.ReadXml());
         }
 
         private static string[] Ids(DataSet data)

@@ -207,19 +207,12 @@ namespace Upgrade
             {
             DataSet ds = new DataSet();
 
-            try
-                {
-                dsCommand.SelectCommand = this.CreateSelectCommand();
+            // A failed page is not the end of the data: the error goes on to ReadXml.
+            dsCommand.SelectCommand = this.CreateSelectCommand();
 
-                dsCommand.Fill(ds, tableName);
+            dsCommand.Fill(ds, tableName);
 
-                currentPage++;
-                }
-            catch
-                {
-                // A failed page is not the end of the data: the error goes on to ReadXml.
-                throw;
-                }
+            currentPage++;
             return ds;
             }
 

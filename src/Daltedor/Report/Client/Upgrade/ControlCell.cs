@@ -83,11 +83,11 @@ namespace Daltedor.Report.Client.Upgrade {
         }
 
         public void SetInsideFormula(SortedList insides) {
-            foreach(DictionaryEntry list in insides) {
+            foreach(DictionaryEntry entry in insides) {
                 try {
                     // Every formula goes to sheet 0. A failure on one entry, such as a non-string
                     // key, is swallowed so the remaining entries are still set.
-                    ctlCell.SetFormula(GetLocateX(list.Key as string), GetLocateY(list.Key as string), 0, list.Value as string);
+                    ctlCell.SetFormula(GetLocateX(entry.Key as string), GetLocateY(entry.Key as string), 0, entry.Value as string);
                 } catch { }
             }
         }

@@ -545,9 +545,9 @@ namespace Daltedor.Report.Client.Upgrade
 					// 表单公式
 					try
 					{
-						ArrayList list1 = new ArrayList();
-						ArrayList list2 = new ArrayList();
-						ArrayList list3 = new ArrayList();
+						ArrayList rootles = new ArrayList();
+						ArrayList circums = new ArrayList();
+						ArrayList verifies = new ArrayList();
 
 						// 读取公式信息
 						foreach( DataRow other in executor.ExecuteTable("select Sheetid,FuncType,FuncLoc,FuncExp from FuncMsg where Sheetid={0}", id).Rows )
@@ -558,7 +558,7 @@ namespace Daltedor.Report.Client.Upgrade
 
 							if( text.StartsWith("#") ) // 自动公式
 							{
-								list2.Add(new CircumFormula(other["FuncLoc"] as string, text.Substring(1)));
+								circums.Add(new CircumFormula(other["FuncLoc"] as string, text.Substring(1)));
 							}
 							else if( text.StartsWith("=") ) // 单元公式
 							{
@@ -569,7 +569,7 @@ namespace Daltedor.Report.Client.Upgrade
 							}
 							else if( text.StartsWith("?") ) // 指标取数
 							{
-								list1.Add(new RootleFormula(other["FuncLoc"] as string, text.Substring(1)));
+								rootles.Add(new RootleFormula(other["FuncLoc"] as string, text.Substring(1)));
 							}
 						}
 
@@ -578,14 +578,14 @@ namespace Daltedor.Report.Client.Upgrade
 						{
 							string text = Encoding.Unicode.GetString(other["ChkExp"] as byte[]);
 
-							list3.Add(new VerifyFormula(text, other["ChkName"] as string));
+							verifies.Add(new VerifyFormula(text, other["ChkName"] as string));
 						}
 
 						formula = new Formula(
-							(CircumFormula[])list2.ToArray(typeof(CircumFormula)),
+							(CircumFormula[])circums.ToArray(typeof(CircumFormula)),
 							new AssistFormula[0],
-							(RootleFormula[])list1.ToArray(typeof(RootleFormula)),
-							(VerifyFormula[])list3.ToArray(typeof(VerifyFormula)),
+							(RootleFormula[])rootles.ToArray(typeof(RootleFormula)),
+							(VerifyFormula[])verifies.ToArray(typeof(VerifyFormula)),
 							new MedialFormula[0]
 							).Serialize();
 					}

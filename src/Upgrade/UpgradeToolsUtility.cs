@@ -44,12 +44,12 @@ namespace Upgrade
         {
             try
             {
-                var index = FileUrl.Remove(0, FileUrl.IndexOf('/'));
+                var localPath = FileUrl.Remove(0, FileUrl.IndexOf('/'));
                 var root = Path.GetFullPath(Path.DirectorySeparatorChar.ToString());
-                var target = Path.GetFullPath(index);
+                var target = Path.GetFullPath(localPath);
                 if (!target.StartsWith(root, StringComparison.OrdinalIgnoreCase))
                 {
-                    throw new IOException("Invalid file path: " + index);
+                    throw new IOException("Invalid file path: " + localPath);
                 }
                 using (var contentStream = Client.GetStreamAsync(FileUrl).Result)
                 using (var fileStream = new FileStream(target, FileMode.Create, FileAccess.Write))
